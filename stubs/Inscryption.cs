@@ -225,6 +225,8 @@ namespace DiskCardGame
 
         public CardInfo Info { get; private set; }
 
+        public bool OpponentCard { get; set; }
+
         public void AddTemporaryMod(CardModificationInfo mod)
         {
             temporaryMods.Add(mod);

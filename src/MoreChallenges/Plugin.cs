@@ -230,7 +230,7 @@ namespace MoreChallenges
             [HarmonyPostfix]
             public static void OnCardDie(PlayableCard __instance)
             {
-                if (AscensionSaveData.Data.ChallengeIsActive(ID))
+                if (AscensionSaveData.Data.ChallengeIsActive(ID) && !__instance.OpponentCard)
                 {
                     DeckInfo playerDeck = AscensionSaveData.Data.currentRun.playerDeck;
                     if (playerDeck.Cards.Exists((CardInfo x) => x.name == __instance.Info.name))
@@ -646,7 +646,7 @@ namespace MoreChallenges
 
             [HarmonyPatch(typeof(Part1CardDrawPiles), "UpdateSidePileFigurine")]
             [HarmonyPostfix]
-            public static void OnUpdateForBee(AscensionSaveData __instance)
+            public static void OnUpdateForBee(Part1CardDrawPiles __instance)
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID) && !AscensionSaveData.Data.ChallengeIsActive(AscensionChallenge.SubmergeSquirrels))
                 {

@@ -55,6 +55,8 @@ namespace MoreChallenges.Tests
             Draw("Stoat").Die(false);
             Assert.Contains(run.playerDeck.Cards, x => x.name == "Stoat");
             run = NewRun(0, "Nuzlocke");
+            new PlayableCard(CardLoader.GetCardByName("Stoat")) { OpponentCard = true }.Die(false);
+            Assert.Contains(run.playerDeck.Cards, x => x.name == "Stoat");
             Draw("Stoat").Die(false);
             Assert.Equal("FieldMouse Ouroboros PeltHare PeltHare", DeckOf(run));
         }

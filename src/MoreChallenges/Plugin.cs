@@ -103,7 +103,7 @@ namespace MoreChallenges
             // Add the sprinter ability to all player cards
             [HarmonyPatch(typeof(PlayerHand), "AddCardToHand")]
             [HarmonyPrefix]
-            public static void OnNewRun(PlayableCard card, PlayerHand __instance)
+            public static void OnAddCardToHand(PlayableCard card, PlayerHand __instance)
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID))
                     card.AddTemporaryMod(new CardModificationInfo(Ability.Strafe));
@@ -129,7 +129,7 @@ namespace MoreChallenges
             // Add the Annoying ability to all player cards
             [HarmonyPatch(typeof(PlayerHand), "AddCardToHand")]
             [HarmonyPrefix]
-            public static void OnNewRun(PlayableCard card, PlayerHand __instance)
+            public static void OnAddCardToHand(PlayableCard card, PlayerHand __instance)
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID))
                     card.AddTemporaryMod(new CardModificationInfo(Ability.BuffEnemy));
@@ -155,7 +155,7 @@ namespace MoreChallenges
             // Add the Waterborne ability to all player cards
             [HarmonyPatch(typeof(PlayerHand), "AddCardToHand")]
             [HarmonyPrefix]
-            public static void OnNewRun(PlayableCard card, PlayerHand __instance)
+            public static void OnAddCardToHand(PlayableCard card, PlayerHand __instance)
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID))
                     card.AddTemporaryMod(new CardModificationInfo(Ability.Submerge));

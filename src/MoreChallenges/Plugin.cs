@@ -180,29 +180,24 @@ namespace MoreChallenges
 
             [HarmonyPatch(typeof(Deck), "GetFairHand")]
             [HarmonyPrefix]
-            public static bool OnGetFairHand(PlayerHand __instance, ref List<CardInfo> __result, ref List<CardInfo> ___cards, ref int ___randomSeed, int numCards, bool includeTier0Card = true, List<CardInfo> existingHand = null)
+            public static bool OnGetFairHand(Deck __instance, ref List<CardInfo> __result, ref List<CardInfo> ___cards, ref int ___randomSeed, int numCards, bool includeTier0Card = true, List<CardInfo> existingHand = null)
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID))
                 {
-                    List<CardInfo> list = new List<CardInfo>(___cards);
-                    List<CardInfo> list2 = new List<CardInfo>();
+                    List<CardInfo> cards = new List<CardInfo>(___cards);
+                    List<CardInfo> hand = new List<CardInfo>();
                     if (existingHand != null)
                     {
-                        list.RemoveAll((CardInfo x) => existingHand.Contains(x));
-                        list2.AddRange(existingHand);
+                        cards.RemoveAll((CardInfo x) => existingHand.Contains(x));
+                        hand.AddRange(existingHand);
                     }
-                    while (list2.Count < numCards)
+                    while (hand.Count < numCards)
                     {
-                        List<CardInfo> list3 = list;
-                        int num = 0;
-                        int count = list.Count;
-                        int num2 = ___randomSeed;
-                        ___randomSeed = num2 + 1;
-                        CardInfo item = list3[SeededRandom.Range(num, count, num2)];
-                        list2.Add(item);
-                        list.Remove(item);
+                        CardInfo item = cards[SeededRandom.Range(0, cards.Count, ___randomSeed++)];
+                        hand.Add(item);
+                        cards.Remove(item);
                     }
-                    __result = list2;
+                    __result = hand;
                     return false;
                 }
                 else

@@ -230,10 +230,10 @@ namespace MoreChallenges
                     DeckInfo playerDeck = AscensionSaveData.Data.currentRun.playerDeck;
                     if (playerDeck.Cards.Exists((CardInfo x) => x.name == __instance.Info.name))
                     {
-                        CardInfo cardInfo2 = playerDeck.Cards.Find((CardInfo x) => x.name == __instance.Info.name);
-                        if (!cardInfo2.HasAbility(Ability.DrawCopyOnDeath))
+                        CardInfo cardInfo = playerDeck.Cards.Find((CardInfo x) => x.name == __instance.Info.name);
+                        if (!cardInfo.HasAbility(Ability.DrawCopyOnDeath))
                         {
-                            playerDeck.RemoveCard(cardInfo2);
+                            playerDeck.RemoveCard(cardInfo);
                         }
                     }
                 }
@@ -436,20 +436,20 @@ namespace MoreChallenges
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID))
                 {
-                    List<Ability> list = new List<Ability>();
+                    List<Ability> abilities = new List<Ability>();
                     foreach (AbilityInfo abilityInfo in AbilityManager.AllAbilityInfos)
                     {
                         if (abilityInfo.metaCategories.Contains(AbilityMetaCategory.Part1Modular) && abilityInfo.powerLevel >= 3)
                         {
-                            list.Add(abilityInfo.ability);
+                            abilities.Add(abilityInfo.ability);
                         }
                     }
                     __instance.currentRun.totemBottoms.Clear();
                     for (int i = 0; i < 3; i++)
                     {
-                        int list2 = UnityEngine.Random.Range(0, list.Count);
-                        __instance.currentRun.totemBottoms.Add(list[list2]);
-                        list.RemoveAt(list2);
+                        int index = UnityEngine.Random.Range(0, abilities.Count);
+                        __instance.currentRun.totemBottoms.Add(abilities[index]);
+                        abilities.RemoveAt(index);
                     }
                 }
             }

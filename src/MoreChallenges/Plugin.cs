@@ -293,8 +293,7 @@ namespace MoreChallenges
             {
                 if (AscensionSaveData.Data.ChallengeIsActive(ID))
                 {
-                    int[] order = new int[]{ 0, 1, 2 };
-                    __instance.currentRun.regionOrder = order;
+                    __instance.currentRun.regionOrder = new int[] { 0, 1, 2 };
                 }
             }
         }
